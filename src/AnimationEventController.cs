@@ -1,4 +1,3 @@
-using Telravan;
 using System.IO;
 using UnityEngine;
 

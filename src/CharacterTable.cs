@@ -2,6 +2,24 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
+public class CharacterData
+{
+	public int Id;
+	public int NameStrId;
+	public string LeftPrefabName;
+	public string RightPrefabName;
+	public PriceType PriceType;
+	public int PriceCount;
+	public string IconSpriteName;
+	public string BigIconSpriteName;
+	public PreviewType PreviewType;
+	public int OrderIndex;
+	public bool Gachable;
+	public int Index;
+
+	public string Name { get { return TextTable.Instance.GetText(NameStrId); } }
+}
+
 public class CharacterTable
 {
 	private static CharacterTable _instance = null;
@@ -79,7 +97,7 @@ public class CharacterTable
 			data.BigIconSpriteName = spriteName + "_big";
 			++index;
 
-			data.PreviewType = StringUtil.ToInt(contents[index]);
+			data.PreviewType = (PreviewType)StringUtil.ToInt(contents[index]);
 			++index;
 
 			data.OrderIndex = StringUtil.ToInt(contents[index]);

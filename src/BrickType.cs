@@ -1,0 +1,7 @@
+public enum BrickType
+{
+	IRON,
+	VIRUS,
+	MAGMA,
+	ELECTRIC,
+}

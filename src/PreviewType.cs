@@ -1,0 +1,5 @@
+public enum PreviewType
+{
+	NORMAL = 0,
+	BLACK = 1,
+}
