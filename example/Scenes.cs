@@ -37,8 +37,12 @@ static partial class Scenes
         gp.BRICK_START_POS_Y = -113f;
         gp.CoinBrickProb = 10;
         var gsm = managerObj.AddComponent<GameSceneManager>();
-        var animator = managerObj.AddComponent<Animator>();
-        var events = managerObj.AddComponent<AnimationEventController>();
+        // The game-state animator and its event receiver sit on their own object: an animation event
+        // reaches every component of the animator's object, so beside GameSceneManager its
+        // OnGameOver and ShakeGameLayer would be called twice.
+        var stateObj = Root("GameState");
+        var animator = stateObj.AddComponent<Animator>();
+        var events = stateObj.AddComponent<AnimationEventController>();
         gsm.GameStateAnimator = animator;
         gsm.BrickPrefab = sBrick;
         gsm.ItemPrefab = sItem;
