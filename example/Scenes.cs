@@ -23,7 +23,6 @@ static partial class Scenes
     {
         Root("SoundManager").AddComponent<SoundManager>(); // the second copy destroys itself
         var cam = Root("Main Camera");
-        cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
         var es = Root("EventSystem");
         es.AddComponent<EventSystem>();

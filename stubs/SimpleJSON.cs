@@ -1,5 +1,4 @@
 // Stand-in for the SimpleJSON library (namespace SimpleJSON): a small JSON tree; System.Text.Json parses and writes the text.
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -23,7 +22,7 @@ namespace SimpleJSON
     }
 
     // Base node; also the leaf holding a value's text (numbers and strings alike).
-    public class JSONNode : IEnumerable<JSONNode>
+    public class JSONNode
     {
         private string mValue;
 
@@ -40,7 +39,6 @@ namespace SimpleJSON
         public static implicit operator JSONNode(string value) { return new JSONNode(value); }
 
         public IEnumerator<JSONNode> GetEnumerator() { return Children.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
         public override string ToString()
         {

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -37,6 +38,8 @@ public class RoundTests
         Assert.Equal(Play.Side() == "TapLeft", Play.Shown("LeftHint"));
         Assert.Equal(Play.Side() == "TapRight", Play.Shown("RightHint"));
         Assert.True(Play.Shown("BestScoreMarker"));
+        Play.Do("wait 3");                              // the rows come down to the characters
+        Assert.Equal(-113f, GameObject.Find("BrickRoot").GetComponentsInChildren<Brick>().Min(b => b.transform.localPosition.y));
     }
 
     [Fact]

@@ -48,7 +48,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public int shortNameHash { get; internal set; }
-        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -78,7 +77,6 @@ namespace UnityEngine
         public void SetTrigger(string name) => mTriggers.Add(StringToHash(name));
         public void SetTrigger(int id) => mTriggers.Add(id);
         public void SetBool(string name, bool value) => mBools[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => mBools[id] = value;
         public bool GetBool(int id) => mBools.TryGetValue(id, out bool v) && v;
 
         // Clears the parameters; each layer enters its default state again at the next evaluation.

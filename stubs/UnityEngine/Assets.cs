@@ -44,7 +44,6 @@ namespace UnityEngine
     {
         public TextAsset(string text) { this.text = text ?? ""; }
         public string text { get; }
-        public byte[] bytes => Encoding.UTF8.GetBytes(text);
     }
 
     public class Texture : Object
@@ -113,25 +112,17 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Rect rect { get; internal set; }
-    }
-
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
+        public Rect rect { get; }
     }
 
     public class Material : Object
     {
-        public Material() { }
-        public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
-        public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
     }
 
     public class AudioClip : Object
     {
-        public float length { get; internal set; } = 0.1f;
+        public float length { get; } = 0.1f;
     }
 }
 

@@ -47,7 +47,7 @@ namespace UnityEngine
         internal static HashSet<KeyCode> keys = new HashSet<KeyCode>(), pendingKeys = new HashSet<KeyCode>();
         internal static bool inFrame, suspended;
         internal static int frame, pendingLoad = -1;
-        internal static double time, unscaledTime;
+        internal static double time;
         internal static float deltaTime = EngineHost.FrameTime, unscaledDeltaTime = EngineHost.FrameTime, timeScale = 1f;
         static GameObject holder;
 
@@ -218,7 +218,6 @@ namespace UnityEngine
             deltaTime = EngineHost.FrameTime * timeScale;
             unscaledDeltaTime = EngineHost.FrameTime;
             time += deltaTime;
-            unscaledTime += unscaledDeltaTime;
             keys = pendingKeys;
             pendingKeys = new HashSet<KeyCode>();
             try
@@ -283,7 +282,7 @@ namespace UnityEngine
             holder = null;
             inFrame = suspended = false;
             frame = 0; pendingLoad = -1;
-            time = unscaledTime = 0;
+            time = 0;
             deltaTime = unscaledDeltaTime = EngineHost.FrameTime;
             timeScale = 1f;
             EngineHost.QuitRequested = false;
@@ -313,7 +312,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject source, Dictionary<object, object> map)
         {
-            var clone = new GameObject(source.name, false) { self = source.self, tag = source.tag };
+            var clone = new GameObject(source.name, false) { self = source.self };
             Transform st = source.transform, ct = clone.transform;
             map[source] = clone;
             map[st] = ct;

@@ -11,7 +11,6 @@ namespace UnityEngine
         internal bool self = true, dontDestroy;
         readonly Transform mTransform = new RectTransform();
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
         internal GameObject(string name, bool root)
         {
@@ -23,7 +22,6 @@ namespace UnityEngine
 
         public Transform transform => mTransform;
         public GameObject gameObject => this;
-        public string tag { get; set; } = "Untagged";
         public bool activeSelf => self;
         public bool activeInHierarchy
         {
@@ -92,8 +90,6 @@ namespace UnityEngine
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
 
         // How built-in components react when they get enabled or disabled.
@@ -116,7 +112,6 @@ namespace UnityEngine
                 if (value) Runtime.Wake(this); else Runtime.Disable(this);
             }
         }
-        public bool isActiveAndEnabled => mEnabled && !destroyed && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -12,12 +12,10 @@ namespace UnityEngine
     {
         public static float deltaTime => Runtime.deltaTime;
         public static float unscaledDeltaTime => Runtime.unscaledDeltaTime;
-        public static float time => (float)Runtime.time;
-        public static int frameCount => Runtime.frame;
         public static float timeScale { get => Runtime.timeScale; set => Runtime.timeScale = Math.Max(0f, value); }
     }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
@@ -111,7 +109,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {
@@ -119,7 +116,7 @@ namespace UnityEngine
         }
     }
 
-    // Nothing is drawn: Render() does nothing. Camera.main is the first active camera tagged "MainCamera", else the first active one.
+    // Nothing is drawn: Render() does nothing. Camera.main is the first active camera.
     public class Camera : Behaviour
     {
         public RenderTexture targetTexture { get; set; }
@@ -129,7 +126,7 @@ namespace UnityEngine
             get
             {
                 var cameras = Runtime.roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Camera>()).Where(c => c.enabled).ToList();
-                return cameras.FirstOrDefault(c => c.gameObject.tag == "MainCamera") ?? cameras.FirstOrDefault();
+                return cameras.FirstOrDefault();
             }
         }
     }
@@ -143,7 +140,7 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
     }
 
-    // Play prints "[sound] <clip name>"; a source plays for the clip's length (pitch counted) unless it loops.
+    // Play prints "[sound] <clip name>".
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
@@ -151,24 +148,18 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        [NonSerialized] bool mPlaying;
-        [NonSerialized] double mStartedAt;
 
-        public bool isPlaying => mPlaying && clip != null && (loop || Runtime.unscaledTime - mStartedAt < clip.length / Math.Max(Math.Abs(pitch), 1e-3f));
         public void Play()
         {
             if (clip == null) return;
-            mPlaying = true;
-            mStartedAt = Runtime.unscaledTime;
             Console.Out.WriteLine("[sound] " + clip.name);
         }
-        public void Stop() => mPlaying = false;
+        public void Stop() { }
         internal override void EngineEnable() { if (playOnAwake) Play(); }
-        internal override void EngineDisable() => mPlaying = false;
     }
 
     // No device is here: each call that would reach it prints "[share] <object>.<method>(<arguments>)"; GetStatic<string> gives the field's name.
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         readonly string mText;
         public AndroidJavaObject(string className, params object[] args) { mText = className; }
@@ -185,7 +176,6 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args) => Result<T>(Print(methodName, args));
         public T CallStatic<T>(string methodName, params object[] args) => Result<T>(Print(methodName, args));
         public T GetStatic<T>(string fieldName) => Result<T>(typeof(T) == typeof(string) ? fieldName : mText + "." + fieldName);
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

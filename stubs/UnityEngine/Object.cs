@@ -11,7 +11,6 @@ namespace UnityEngine
         public virtual string name { get => mName; set => mName = value; }
 
         public static T Instantiate<T>(T original) where T : Object => Runtime.Clone(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Runtime.Clone(original, parent);
         public static void Destroy(Object obj) => Runtime.Destroy(obj);
         public static void DontDestroyOnLoad(Object target)
         {
@@ -27,10 +26,8 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name + " (" + GetType().FullName + ")";
     }
 
     public class ScriptableObject : Object { }
@@ -41,7 +38,6 @@ namespace UnityEngine
     // Unity's console goes to standard error, so standard output keeps only the tagged lines.
     public static class Debug
     {
-        public static void Log(object message) => Console.Error.WriteLine(message);
         public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform mParent;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -41,10 +41,6 @@ namespace UnityEngine
         public void SetAsLastSibling() { Siblings.Remove(Entry); Siblings.Add(Entry); }
 
         public Transform root => mParent == null ? this : mParent.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public Transform Find(string name) => children.Find(c => c.name == name);
 
         public void Rotate(Vector3 axis, float angle) => rotation = rotation * Quaternion.AngleAxis(angle, axis);
     }

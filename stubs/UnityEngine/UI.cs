@@ -10,7 +10,6 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
-        public void RemoveAllListeners() => listeners.Clear();
 
         // The copy an instantiated object gets: listeners on objects of the copied hierarchy point into the copy.
         internal UnityEventBase CloneFor(Dictionary<object, object> map)
@@ -26,7 +25,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void Invoke() { foreach (Delegate d in listeners.ToArray()) ((UnityAction)d)(); }
     }
 }
@@ -51,7 +49,7 @@ namespace UnityEngine.UI
         Material mMaterial;
         public virtual Color color { get; set; } = Color.white;
         // Never null, as in Unity: a graphic without its own material gets a default one.
-        public virtual Material material { get => mMaterial ?? (mMaterial = new Material { name = "Default UI Material" }); set => mMaterial = value; }
+        public virtual Material material { get => mMaterial ?? (mMaterial = new Material { name = "Default UI Material" }); }
         public RectTransform rectTransform => (RectTransform)transform;
     }
 
@@ -71,7 +69,7 @@ namespace UnityEngine.UI
     public class Button : Selectable
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public class Slider : Selectable
