@@ -289,23 +289,16 @@ namespace UnityEngine
         }
 
         // ---- Instantiate: the whole object; references into the original's hierarchy point into the clone ----
-        internal static T Clone<T>(T original, Transform parent) where T : Object
+        internal static T Clone<T>(T original) where T : Object
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null)
-            {
-                Object copy = original.ShallowCopy();
-                copy.name = original.name + "(Clone)";
-                return (T)copy;
-            }
+            GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             GameObject clone = CloneTree(source, map);
             foreach (KeyValuePair<object, object> pair in map)
                 if (pair.Key is Component from && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
             clone.name = source.name + "(Clone)";
             roots.Add(clone);
-            if (parent != null) clone.transform.SetParent(parent);
             if (!suspended) WakeTree(clone);
             return (T)map[original];
         }

@@ -10,14 +10,13 @@ namespace UnityEngine
 
         public virtual string name { get => mName; set => mName = value; }
 
-        public static T Instantiate<T>(T original) where T : Object => Runtime.Clone(original, null);
+        public static T Instantiate<T>(T original) where T : Object => Runtime.Clone(original);
         public static void Destroy(Object obj) => Runtime.Destroy(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null) go.transform.root.gameObject.dontDestroy = true;
         }
-        internal Object ShallowCopy() => (Object)MemberwiseClone();
 
         // A destroyed object compares equal to null, as in Unity.
         public static bool operator ==(Object a, Object b)
