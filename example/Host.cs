@@ -30,13 +30,10 @@ public static class Host
         switch (p[0])
         {
             case "click":
-                if (p.Length < 2) break;
                 int n = 1;
-                string name = p.Length > 2 && int.TryParse(p[p.Length - 1], out n)
-                    ? string.Join(" ", p, 1, p.Length - 2) : string.Join(" ", p, 1, p.Length - 1);
-                if (p.Length <= 2) n = 1;
-                var button = FindButton(name, n);
-                if (button == null) { output.WriteLine("no button: " + name); return Running; }
+                if (p.Length < 2 || p.Length > 3 || (p.Length == 3 && !int.TryParse(p[2], out n))) break;
+                var button = FindButton(p[1], n);
+                if (button == null) { output.WriteLine("no button: " + p[1]); return Running; }
                 try { button.onClick.Invoke(); }
                 catch (Exception e) { Debug.LogException(e); } // as Unity's event system logs a listener's exception
                 EngineHost.Step();

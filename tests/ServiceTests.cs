@@ -74,7 +74,7 @@ public class ServiceTests
     public void TheRatePopupComesOnTheTenthRoundOfFiftyAndNotAgainOnceRated()
     {
         Play.ToMenu();
-        string[] rounds = Rounds(9, 50);
+        Rounds(9, 50);
         Assert.False(Play.Shown("RatePopup"));
         Play.Lose(50, "GameOverRestart");
         Assert.True(Play.Shown("RatePopup"));

@@ -29,7 +29,7 @@ namespace UnityEngine
             for (Transform t = parent; t != null; t = t.mParent) if (t == this) throw new InvalidOperationException("A transform cannot be parented to its own child.");
             bool was = gameObject.activeInHierarchy;
             Siblings.Remove(Entry);
-            mParent = parent == null ? null : parent;
+            mParent = parent;
             Siblings.Add(Entry);
             bool now = gameObject.activeInHierarchy;
             if (was != now) Runtime.ActiveChanged(gameObject, now);
