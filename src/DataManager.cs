@@ -29,6 +29,9 @@ public class DataManager
         GainTotalCoin = 0;
         UsedTotalCoin = 0;
 
+        // Assigned before loading: LoadStringData reaches GameSceneManager.ChangePlayer, which asks
+        // for Instnace again.
+        _instance = this;
         LoadStringData(PlayerPrefs.GetString(SAVE_FILENAME, string.Empty));
     }
     public static DataManager Instnace

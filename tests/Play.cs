@@ -34,9 +34,9 @@ public static class Play
     }
 
     // Installs (with a save made before the start, when given) and waits until the main menu shows.
-    public static string ToMenu(string save = null, string culture = "en-US")
+    public static string ToMenu(string save = null, string culture = "en-US", string player = null)
     {
-        Install(culture);
+        Install(culture, player);
         if (save != null)
         {
             PlayerPrefs.SetString(DataManager.SAVE_FILENAME, DataEncryptor.Instance.Encrypt(save));

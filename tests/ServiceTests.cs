@@ -126,4 +126,18 @@ public class ServiceTests
         Play.Do("wait 3");
         Assert.Equal("BEST : 3", Play.Text("MenuBest"));
     }
+
+    [Fact]
+    public void WithSignInFailingASaveMadeBeforeTheStartPlaysOnAndStaysOnTheDevice()
+    {
+        string output = Play.ToMenu("{\"UserId\":\"local-player\",\"BestScore\":\"7\",\"GainTotalCoin\":\"800\"}", player: "");
+        Assert.Equal("BEST : 7", Play.Text("MenuBest"));
+        Assert.Equal("800", Play.Text("CoinText"));
+        output += Play.Lose(8) + Play.Do("click GameOverLeaderboard");
+        Assert.True(Play.Shown("GameOver"));
+        Assert.DoesNotContain("[playgames]", output);
+        Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "cloud-*"));
+        Play.Launch();
+        Assert.Equal(8, (int)Play.Data.BestScore);
+    }
 }
