@@ -98,6 +98,7 @@ public class AnimationEventController : MonoBehaviour
         var bytes = (ss as Texture2D).EncodeToPNG();
         File.WriteAllBytes(path, bytes);
         RenderTexture.active = null;
+        Destroy(ss);
 
         // The Android intent calls run only on a device; in the editor the PNG is written and
         // nothing is shared.
@@ -110,7 +111,7 @@ public class AnimationEventController : MonoBehaviour
             AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + path);
 
             intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
-            intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+            intentObject.Call<AndroidJavaObject>("setType", "image/png");
 
             AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
@@ -131,7 +132,8 @@ public class AnimationEventController : MonoBehaviour
     }
 
     /// <summary>
-    /// Allocates a fresh render texture on each call; it is only read by ShareImage here.
+    /// Allocates a fresh render texture on each call; it is only read by ShareImage here and then
+    /// destroyed.
     /// </summary>
     public void ShareCurrentScreen()
     {
@@ -141,6 +143,7 @@ public class AnimationEventController : MonoBehaviour
         Camera.main.targetTexture = null;
 
         ShareImage(currentScreen);
+        Destroy(currentScreen);
     }
 
     public void OnClickRate()

@@ -130,9 +130,9 @@ public class SoundManager : MonoBehaviour
         source.volume = soundData.Volume;
         source.pitch = soundData.Pitch;
         StartCoroutine(Co_PlayLoopSound(kind, source, clip, delay + soundData.Delay));
-        // Returns how long until the first play of the clip ends, counting both delays; 0 means
-        // nothing was played.
-        return clip.length + delay + soundData.Delay;
+        // Returns how long until the first play of the clip ends at its pitch, counting both
+        // delays; 0 means nothing was played.
+        return clip.length / source.pitch + delay + soundData.Delay;
     }
     public void StopLoopSound(SoundKind kind)
     {
@@ -224,7 +224,7 @@ public class SoundManager : MonoBehaviour
         else
             source.pitch = soundData.Pitch;
         StartCoroutine(CR_PlaySound(source, clip, delay + soundData.Delay));
-        return clip.length + delay + soundData.Delay;
+        return clip.length / source.pitch + delay + soundData.Delay;
     }
     IEnumerator CR_PlaySound(AudioSource source, AudioClip clip, float delay)
     {
@@ -235,9 +235,9 @@ public class SoundManager : MonoBehaviour
         source.loop = false;
         source.Play();
 
-        // The source is held for the clip's length and then returned, so it stays out of the pool
-        // while playing.
-        yield return new WaitForSeconds(clip.length);
+        // The source is held for the clip's length at its pitch (a lower pitch plays longer) and
+        // then returned, so it stays out of the pool while playing.
+        yield return new WaitForSeconds(clip.length / source.pitch);
 
         source.clip = null;
         mAudioSourcePool.Enqueue(source);

@@ -56,6 +56,7 @@ public class ServiceTests
         Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));
         Assert.Equal(720, (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19]);
         Assert.Equal(1280, (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
+        Assert.Contains("setType(image/png)", output);
         Assert.Contains("createChooser", output);
         Assert.Contains("startActivity", output);
     }

@@ -38,6 +38,12 @@ public class SettingsTests
         Assert.False(Marked("KR"));
     }
 
+    // Whether a source of the sound pool still holds the clip.
+    static bool Held(string clip)
+    {
+        return SoundManager.Instance.gameObject.GetComponents<AudioSource>().Any(s => s.clip != null && s.clip.name == clip);
+    }
+
     [Fact]
     public void TheSoundToggleSilencesEverythingIsKeptAndEachStatePlaysItsMusic()
     {
@@ -50,6 +56,13 @@ public class SettingsTests
         output += Play.Do("wait 3") + Play.Lose(2);
         Assert.DoesNotContain("[sound]", output);
         Assert.Contains("[sound] bgm_mainmenu", Play.Do("click GameOverHome", "wait 0.1", "click MenuSound"));
+
+        // A table pitch of 0.5 plays the 0.1 s clip for 0.2 s: its source is held that long.
+        SoundTable.Instance.GetSoundData(SoundKind.CHARACTER_JUMP).Pitch = 0.5f;
+        Play.Do("click TapLeft", "wait 0.15");
+        Assert.True(Held("character_jump"));
+        Play.Do("wait 0.1");
+        Assert.False(Held("character_jump"));
     }
 
     [Fact]
