@@ -87,8 +87,8 @@ public class AdManager
         if (result == ShowResult.Finished)
         {
             PlayerPrefs.SetString("LastVieoPlayTime", DateTime.UtcNow.Ticks.ToString());
-            DataManager.Instnace.IncreaseCoin(100);
-            DataManager.Instnace.SaveGame();
+            DataManager.Instance.IncreaseCoin(100);
+            DataManager.Instance.SaveGame();
         }
     }
     private void CloseFrontAd(System.Object sender, EventArgs args)

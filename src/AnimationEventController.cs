@@ -19,7 +19,7 @@ public class AnimationEventController : MonoBehaviour
     {
         ScreenShotTexture = new RenderTexture(Screen.width, Screen.height, 24);
 
-        LanguageManager.Instnace.UpdateAllLanguage();
+        LanguageManager.Instance.UpdateAllLanguage();
     }
 
     private void OnStartPrepareGame()
@@ -161,6 +161,6 @@ public class AnimationEventController : MonoBehaviour
     public void GahcaResult()
     {
         GachaPopup.gameObject.SetActive(false);
-        BuyPopup.OpenBuyPopup((int)DataManager.Instnace.GachaCharacter, null, true, DataManager.Instnace.GachaFailed);
+        BuyPopup.OpenBuyPopup((int)DataManager.Instance.GachaCharacter, null, true, DataManager.Instance.GachaFailed);
     }
 }

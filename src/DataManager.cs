@@ -6,7 +6,7 @@ using SimpleJSON;
 
 /// <summary>
 /// Lazily created singleton holding progress; the constructor loads it from PlayerPrefs, so
-/// touching Instnace reads the save.
+/// touching Instance reads the save.
 /// </summary>
 public class DataManager
 {
@@ -30,11 +30,11 @@ public class DataManager
         UsedTotalCoin = 0;
 
         // Assigned before loading: LoadStringData reaches GameSceneManager.ChangePlayer, which asks
-        // for Instnace again.
+        // for Instance again.
         _instance = this;
         LoadStringData(PlayerPrefs.GetString(SAVE_FILENAME, string.Empty));
     }
-    public static DataManager Instnace
+    public static DataManager Instance
     {
         get
         {

@@ -12,7 +12,7 @@ public static class GAHelper
     /// </summary>
     public static void UpdateScore(int score, int coin)
     {
-        DataManager dataManager = DataManager.Instnace;
+        DataManager dataManager = DataManager.Instance;
 
         string eventName = "GamePlay";
         Dictionary<string, object> param;
@@ -34,7 +34,7 @@ public static class GAHelper
     }
     public static void AddCharacter(int id, HashSet<int> characterList)
     {
-        DataManager dataManager = DataManager.Instnace;
+        DataManager dataManager = DataManager.Instance;
 
         int normalCharacterCount = 0;
         foreach (int n in characterList)

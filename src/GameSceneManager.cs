@@ -141,7 +141,7 @@ public class GameSceneManager : MonoBehaviour
         TextTable.CreateInstance();
         CharacterTable.CreateInstance();
 
-        ChangePlayer(DataManager.Instnace.LastPlayCharacter);
+        ChangePlayer(DataManager.Instance.LastPlayCharacter);
 
         var particleRoot = new GameObject("ParticleRoot").transform;
 
@@ -236,7 +236,7 @@ public class GameSceneManager : MonoBehaviour
 
         BrickIconSprite = AtlasManager.GetSprite("Game", characterInfo.IconSpriteName);
 
-        bool has = DataManager.Instnace.HasCharacter(id);
+        bool has = DataManager.Instance.HasCharacter(id);
 
         if (!has && characterInfo.PreviewType == PreviewType.BLACK)
         {
@@ -283,7 +283,7 @@ public class GameSceneManager : MonoBehaviour
         AdManager.GetInstance().HideBanner();
 
         BestScoreAlarmObj.SetActive(false);
-        BestScoreText.text = DataManager.Instnace.BestScore.ToString();
+        BestScoreText.text = DataManager.Instance.BestScore.ToString();
 
         mTimerFillImage.sprite = mTimerNormalSprite;
 
@@ -507,11 +507,11 @@ public class GameSceneManager : MonoBehaviour
             newBrick.transform.rotation = Quaternion.identity;
             newBrick.transform.SetAsLastSibling();
 
-            var bestScore = (int)DataManager.Instnace.BestScore;
+            var bestScore = (int)DataManager.Instance.BestScore;
             // Rows below this one are mBrickList.Count/2, so this row is reached at score Score +
             // rows + 1. When that equals the best score, the alarm marks it. For example, score 3
             // with 6 rows below marks the row for 10.
-            if (idx == 0 && bestScore > 0 && ((int)Score + mBrickList.Count / 2 + 1) == (int)DataManager.Instnace.BestScore)
+            if (idx == 0 && bestScore > 0 && ((int)Score + mBrickList.Count / 2 + 1) == (int)DataManager.Instance.BestScore)
             {
                 SetBestScoreAlarm(newBrick);
             }
@@ -607,7 +607,7 @@ public class GameSceneManager : MonoBehaviour
             RightPlayer.Jump();
         }
 
-        DataManager.Instnace.IncreaseJumpCount();
+        DataManager.Instance.IncreaseJumpCount();
 
         if (!isPlayGame)
         {
@@ -633,7 +633,7 @@ public class GameSceneManager : MonoBehaviour
         {
             // Checked before the increment, so the cue plays on the tap that passes the previous
             // best, not the one that ties it.
-            if ((int)Score == (int)DataManager.Instnace.BestScore)
+            if ((int)Score == (int)DataManager.Instance.BestScore)
             {
                 if ((int)Score > 0)
                 {
@@ -667,7 +667,7 @@ public class GameSceneManager : MonoBehaviour
                 coin.gameObject.SetActive(true);
                 mCoinParticlePool.Enqueue(coin);
 
-                DataManager.Instnace.IncreaseCoin(1);
+                DataManager.Instance.IncreaseCoin(1);
                 mCurrentGainCoin++;
 
                 GameObject coinIncreaseObj = mCoinIncreasePool.Dequeue();
@@ -693,7 +693,7 @@ public class GameSceneManager : MonoBehaviour
                 SoundManager.Instance.PlaySound(SoundKind.INGAME_UFO_COIN);
                 SoundManager.Instance.PlaySound(SoundKind.COIN_INCREASE, 0.2f);
 
-                DataManager.Instnace.IncreaseCoin(1);
+                DataManager.Instance.IncreaseCoin(1);
                 mCurrentGainCoin++;
 
                 GameObject coinIncreaseObj = mCoinIncreasePool.Dequeue();

@@ -62,9 +62,9 @@ public class GoogleGameAPI
     void OnLoadFromCloud(bool success, byte[] data)
     {
         if (success && data != null)
-            DataManager.Instnace.TryLoadBinaryData(data);
+            DataManager.Instance.TryLoadBinaryData(data);
         else
-            DataManager.Instnace.SetUserId(UserId);
+            DataManager.Instance.SetUserId(UserId);
 
         ReadyToGame = true;
     }
@@ -79,7 +79,7 @@ public class GoogleGameAPI
         if (IsSignedIn == false)
             return;
 
-        DataManager dataManager = DataManager.Instnace;
+        DataManager dataManager = DataManager.Instance;
         List<AchievementData> achievementList = new List<AchievementData>();
         achievementList.Add(new AchievementData(ACHIEVEMENT_BEST_SCORE, dataManager.BestScore));
         achievementList.Add(new AchievementData(ACHIEVEMENT_TOTAL_SCORE, dataManager.TotalScore));
@@ -93,12 +93,12 @@ public class GoogleGameAPI
     public void UpdateJumpAchievement()
     {
         if (IsSignedIn)
-            PlayGamesService.ReportProgress(ACHIEVEMENT_JUMP_COUNT, DataManager.Instnace.JumpCount);
+            PlayGamesService.ReportProgress(ACHIEVEMENT_JUMP_COUNT, DataManager.Instance.JumpCount);
     }
     public void SaveToCloud()
     {
         if (IsSignedIn)
-            PlayGamesService.SaveToCloud(DataManager.Instnace.GetBinaryData());
+            PlayGamesService.SaveToCloud(DataManager.Instance.GetBinaryData());
     }
     public void ShowLeaderBoard()
     {

@@ -8,7 +8,7 @@ using TMPro;
 public class LanguageManager
 {
     private static LanguageManager _instance;
-    public static LanguageManager Instnace
+    public static LanguageManager Instance
     {
         get
         {

@@ -72,7 +72,7 @@ public class TextTable
 	public string GetText(int id)
 	{
 		string text;
-		if(mTextTableDic[(int)LanguageManager.Instnace.CurrentLanguage].TryGetValue(id, out text))
+		if(mTextTableDic[(int)LanguageManager.Instance.CurrentLanguage].TryGetValue(id, out text))
 		{
 			return text;
 		}

@@ -122,7 +122,7 @@ public class UIBuyPopup : MonoBehaviour
 	public void OnBuyCharacter()
 	{
 		// Nothing happens if the purchase fails, so the confirmation stays open.
-		if (DataManager.Instnace.BuyCharacter(selectCharacterId) == true)
+		if (DataManager.Instance.BuyCharacter(selectCharacterId) == true)
 		{
 			if (mOnBuyComplete != null)
 			{
@@ -138,7 +138,7 @@ public class UIBuyPopup : MonoBehaviour
 
 	public void OnClickPlayButton()
 	{
-		if (DataManager.Instnace.ChangeCharacter(selectCharacterId) == true)
+		if (DataManager.Instance.ChangeCharacter(selectCharacterId) == true)
 		{
 			GameSceneManager.Instance.ChangePlayer(selectCharacterId);
 			// After a game over, the game is ended and restarted; otherwise the state animator

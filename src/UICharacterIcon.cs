@@ -24,7 +24,7 @@ public class UICharacterIcon : MonoBehaviour
 
 	public void UpdateLock()
 	{
-		bool hasCharacter = DataManager.Instnace.HasCharacter(Id);
+		bool hasCharacter = DataManager.Instance.HasCharacter(Id);
 		LockObj.SetActive(hasCharacter == false);
 
 		// Locked icons prefer the "_l" sprite, then fall back to the plain icon, then to the empty

@@ -9,10 +9,10 @@ public class UICoinText : MonoBehaviour
 	void Awake()
 	{
 		mTextMesh = GetComponent<TextMeshProUGUI>();
-		mTextMesh.text = DataManager.Instnace.Coin.ToString("n0");
+		mTextMesh.text = DataManager.Instance.Coin.ToString("n0");
 		// This replaces any earlier handler, so only the most recently woken coin text gets
 		// updates.
-		DataManager.Instnace.OnChangeCoinValue = OnChangeCoin;
+		DataManager.Instance.OnChangeCoinValue = OnChangeCoin;
 	}
 
 	void OnChangeCoin(int coin)

@@ -13,7 +13,7 @@ public class UIGachaPopup : MonoBehaviour
 	{
 		// The confirm and cancel pair shows only at 500 coins or more; otherwise only the plain
 		// cancel shows.
-		bool enoughMoney = (int)DataManager.Instnace.Coin >= 500;
+		bool enoughMoney = (int)DataManager.Instance.Coin >= 500;
 		GachaConfirmButton.SetActive(enoughMoney);
 		GachaCancelButton.SetActive(enoughMoney);
 		CancelButton.SetActive(enoughMoney == false);
@@ -32,7 +32,7 @@ public class UIGachaPopup : MonoBehaviour
 	public void TryGacha()
 	{
 		// The draw sound and animation run only when the data layer accepts the draw.
-		if (DataManager.Instnace.TryGacha() == true)
+		if (DataManager.Instance.TryGacha() == true)
 		{
 			SoundManager.Instance.PlaySound(SoundKind.GACHA_PLAY);
 			SceneAnimator.SetTrigger("Gacha");

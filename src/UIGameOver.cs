@@ -17,7 +17,7 @@ public class UIGameOver : MonoBehaviour
 	/// </summary>
 	public void UpdateScore(int score, int coin)
 	{
-		DataManager dataManager = DataManager.Instnace;
+		DataManager dataManager = DataManager.Instance;
 
 		mScore = score;
 		mNewRecord = dataManager.UpdateScore(score);

@@ -24,7 +24,7 @@ public class UILanguageSelector : MonoBehaviour
 
 			mLanguageList[langauge] = arr[i];
 
-			if (LanguageManager.Instnace.CurrentLanguage == langauge)
+			if (LanguageManager.Instance.CurrentLanguage == langauge)
 			{
 				arr[i].Select();
 			}
@@ -33,12 +33,12 @@ public class UILanguageSelector : MonoBehaviour
 
 	private void OnClickLanguage(Language language)
 	{
-		Language beforeLanguage = LanguageManager.Instnace.CurrentLanguage;
+		Language beforeLanguage = LanguageManager.Instance.CurrentLanguage;
 
 		if (beforeLanguage != language)
 		{
 			SoundManager.Instance.PlaySound(SoundKind.BUTTON_NORMAL);
-			LanguageManager.Instnace.ChangeLanguage(language);
+			LanguageManager.Instance.ChangeLanguage(language);
 
 			// The previous language must have a registered entry, or this lookup throws.
 			mLanguageList[beforeLanguage].Deselect();

@@ -9,6 +9,6 @@ public class UIMainMenu : MonoBehaviour
 	{
 		SoundManager.Instance.PlayBGM(SoundKind.BGM_MAINMENU);
 		// The best score is refreshed each time the menu is shown.
-		BestScoreText.text = string.Format("BEST : {0}", DataManager.Instnace.BestScore);
+		BestScoreText.text = string.Format("BEST : {0}", DataManager.Instance.BestScore);
 	}
 }

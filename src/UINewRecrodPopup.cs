@@ -8,6 +8,6 @@ public class UINewRecrodPopup : MonoBehaviour
 	void OnEnable()
 	{
 		// The score uses thousands separators, for example 12345 is shown as "12,345".
-		text.text = DataManager.Instnace.BestScore.ToString("n0");
+		text.text = DataManager.Instance.BestScore.ToString("n0");
 	}
 }

@@ -37,7 +37,7 @@ public class UIShop : MonoBehaviour
 		// torn down.
 		if (GameSceneManager.Instance != null)
 		{
-			GameSceneManager.Instance.ChangePlayer(DataManager.Instnace.LastPlayCharacter);
+			GameSceneManager.Instance.ChangePlayer(DataManager.Instance.LastPlayCharacter);
 		}
 	}
 
@@ -54,10 +54,10 @@ public class UIShop : MonoBehaviour
 		PlayerPrefs.SetInt("NewCharacter" + id, 1);
 		GameSceneManager.Instance.ChangePlayer(id);
 
-		if (DataManager.Instnace.HasCharacter(id))
+		if (DataManager.Instance.HasCharacter(id))
 		{
-			DataManager.Instnace.ChangeCharacter(id);
-			DataManager.Instnace.SaveGame();
+			DataManager.Instance.ChangeCharacter(id);
+			DataManager.Instance.SaveGame();
 		}
 		else
 		{

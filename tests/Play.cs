@@ -74,7 +74,7 @@ public static class Play
     }
 
     public static GameSceneManager Game { get { return GameSceneManager.Instance; } }
-    public static DataManager Data { get { return DataManager.Instnace; } }
+    public static DataManager Data { get { return DataManager.Instance; } }
 
     // The tap area over the bottom row's breakable (or unbreakable) brick, as the player sees it.
     public static string Side(bool breakable = true)

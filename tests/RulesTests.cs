@@ -29,7 +29,7 @@ public class RulesTests
     {
         Play.Install();
         Assert.Equal("Orange", CharacterTable.Instance.GetCharacterInfo(3).Name);
-        LanguageManager.Instnace.ChangeLanguage(Language.DE);
+        LanguageManager.Instance.ChangeLanguage(Language.DE);
         Assert.Equal("Sprache", TextTable.Instance.GetText(14));
         Assert.Equal("999 is not exist.", TextTable.Instance.GetText(999));
     }
