@@ -8,7 +8,7 @@ public class UICaution : MonoBehaviour
 	private Image mImage;
 	private Color defaultColor;
 
-	private float elpasedTime;
+	private float elapsedTime;
 
 	void Awake()
 	{
@@ -18,7 +18,7 @@ public class UICaution : MonoBehaviour
 
 	void OnEnable()
 	{
-		elpasedTime = 0;
+		elapsedTime = 0;
 		// Alpha is forced to 1 so a new flash never starts from the faded colour of the last one.
 		defaultColor.a = 1;
 		mImage.color = defaultColor;
@@ -30,8 +30,8 @@ public class UICaution : MonoBehaviour
 	/// </summary>
 	void Update()
 	{
-		float value = curve.Evaluate(elpasedTime);
-		elpasedTime += Time.deltaTime;
+		float value = curve.Evaluate(elapsedTime);
+		elapsedTime += Time.deltaTime;
 
 		defaultColor.a = value;
 		mImage.color = defaultColor;

@@ -12,19 +12,19 @@ public class UILanguageSelector : MonoBehaviour
 		UILanguage[] arr = GetComponentsInChildren<UILanguage>(true);
 		for (int i = 0; i < arr.Length; ++i)
 		{
-			Language langauge = arr[i].Language;
-			if (langauge == Language.MAX)
+			Language language = arr[i].Language;
+			if (language == Language.MAX)
 				continue;
 
 			// The lambda captures the loop-local copy, so each button reports its own language.
 			arr[i].Button.onClick.AddListener(() =>
 				{
-					OnClickLanguage(langauge);
+					OnClickLanguage(language);
 				});
 
-			mLanguageList[langauge] = arr[i];
+			mLanguageList[language] = arr[i];
 
-			if (LanguageManager.Instance.CurrentLanguage == langauge)
+			if (LanguageManager.Instance.CurrentLanguage == language)
 			{
 				arr[i].Select();
 			}
