@@ -90,15 +90,15 @@ public class AnimationEventController : MonoBehaviour
     void ShareImage(RenderTexture renderTexture)
     {
         RenderTexture.active = renderTexture;
-        Texture ss = new Texture2D(ScreenShotTexture.width, ScreenShotTexture.height, TextureFormat.RGB24, false);
-        (ss as Texture2D).ReadPixels(new Rect(0, 0, ScreenShotTexture.width, ScreenShotTexture.height), 0, 0, false);
+        Texture2D screenShot = new Texture2D(ScreenShotTexture.width, ScreenShotTexture.height, TextureFormat.RGB24, false);
+        screenShot.ReadPixels(new Rect(0, 0, ScreenShotTexture.width, ScreenShotTexture.height), 0, 0, false);
 
         // Each share overwrites the same file, so only the latest capture is kept on disk.
         string path = Application.persistentDataPath + "/ScreenShot.png";
-        var bytes = (ss as Texture2D).EncodeToPNG();
+        var bytes = screenShot.EncodeToPNG();
         File.WriteAllBytes(path, bytes);
         RenderTexture.active = null;
-        Destroy(ss);
+        Destroy(screenShot);
 
         // The Android intent calls run only on a device; in the editor the PNG is written and
         // nothing is shared.
@@ -161,6 +161,6 @@ public class AnimationEventController : MonoBehaviour
     public void GahcaResult()
     {
         GachaPopup.gameObject.SetActive(false);
-        BuyPopup.OpenBuyPopup((int)DataManager.Instance.GachaCharacter, null, true, DataManager.Instance.GachaFailed);
+        BuyPopup.OpenBuyPopup(DataManager.Instance.GachaCharacter, null, true, DataManager.Instance.GachaFailed);
     }
 }

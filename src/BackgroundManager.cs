@@ -44,7 +44,7 @@ public class BackgroundManager : MonoBehaviour
 		BackgroundIndex = mCurBackgroundIndex;
 
 		// The effects array must hold at least three entries, matching the background indices.
-		mCurrentEffectObj = GameObject.Instantiate(BackgroundEffects[index]) as GameObject;
+		mCurrentEffectObj = GameObject.Instantiate(BackgroundEffects[index]);
 
 		// Frees the previous background texture after it has been swapped out.
 		Resources.UnloadUnusedAssets();
@@ -54,7 +54,7 @@ public class BackgroundManager : MonoBehaviour
 	private int mPrevScore = 0;
 	void Update()
 	{
-		int score = (int)GameSceneManager.Instance.Score;
+		int score = GameSceneManager.Instance.Score;
 
 		if(mPrevScore != score)
 		{

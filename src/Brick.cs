@@ -36,7 +36,7 @@ public class Brick : MonoBehaviour
         {
             // Toughness cap rises by one every 50 points and stops at 4. Score 120 gives 120/50+1
             // = 3, so the type is drawn from 0 to 2.
-            int damageLevel = Mathf.Min ((int) GameSceneManager.Instance.Score / 50 + 1, 4);
+            int damageLevel = Mathf.Min (GameSceneManager.Instance.Score / 50 + 1, 4);
             mBrickType = (BrickType) Random.Range (0, damageLevel);
         }
 

@@ -404,7 +404,7 @@ public class GameSceneManager : MonoBehaviour
         float speed = 100.0f;
         while (curValue > 0.0f)
         {
-            speed = 100.0f / mGameParams.BlockSpeedByScore.Evaluate((int)Score);
+            speed = 100.0f / mGameParams.BlockSpeedByScore.Evaluate(Score);
             curValue -= Time.deltaTime * speed;
             TimerSlider.value = curValue / maxValue;
 
@@ -511,7 +511,7 @@ public class GameSceneManager : MonoBehaviour
             // Rows below this one are mBrickList.Count/2, so this row is reached at score Score +
             // rows + 1. When that equals the best score, the alarm marks it. For example, score 3
             // with 6 rows below marks the row for 10.
-            if (idx == 0 && bestScore > 0 && ((int)Score + mBrickList.Count / 2 + 1) == (int)DataManager.Instance.BestScore)
+            if (idx == 0 && bestScore > 0 && (Score + mBrickList.Count / 2 + 1) == DataManager.Instance.BestScore)
             {
                 SetBestScoreAlarm(newBrick);
             }
@@ -522,7 +522,7 @@ public class GameSceneManager : MonoBehaviour
 
         // Tap hints only during the first few points, showing which side of the bottom row is
         // breakable.
-        if ((int)Score <= 3)
+        if (Score <= 3)
         {
             LeftButtonHelper.SetActive(mBrickList[0].IsBreakable());
             RightButtonHelper.SetActive(mBrickList[1].IsBreakable());
@@ -552,7 +552,7 @@ public class GameSceneManager : MonoBehaviour
         UIMissionObject.SetActive(false);
         BestScoreAlarmObj.SetActive(false);
 
-        GameOverObject.UpdateScore((int)Score, (int)mCurrentGainCoin);
+        GameOverObject.UpdateScore(Score, mCurrentGainCoin);
         GameStateAnimator.SetTrigger("GameOver");
         SoundManager.Instance.StopLoopSound(SoundKind.BGM_GAMEPLAY);
     }
@@ -569,7 +569,7 @@ public class GameSceneManager : MonoBehaviour
             AdManager.GetInstance().ShowFrontAd();
         }
 
-        if ((int)Score >= 50)
+        if (Score >= 50)
         {
             mPlayCountOver50Score++;
         }
@@ -633,9 +633,9 @@ public class GameSceneManager : MonoBehaviour
         {
             // Checked before the increment, so the cue plays on the tap that passes the previous
             // best, not the one that ties it.
-            if ((int)Score == (int)DataManager.Instance.BestScore)
+            if (Score == DataManager.Instance.BestScore)
             {
-                if ((int)Score > 0)
+                if (Score > 0)
                 {
                     SoundManager.Instance.PlaySound(SoundKind.INGAME_NEW_RECORD);
                 }
@@ -688,7 +688,7 @@ public class GameSceneManager : MonoBehaviour
             }
 
             // Every 20th point grants one bonus coin, on top of any gold-brick coin.
-            if ((int)Score % 20 == 0)
+            if (Score % 20 == 0)
             {
                 SoundManager.Instance.PlaySound(SoundKind.INGAME_UFO_COIN);
                 SoundManager.Instance.PlaySound(SoundKind.COIN_INCREASE, 0.2f);

@@ -75,13 +75,13 @@ public class SoundTable
             ++index;
 
             // The volume column is a percentage, for example 80 gives 0.8f.
-            data.Volume = (float)StringUtil.ToInt(contents[index]) * 0.01f;
+            data.Volume = StringUtil.ToInt(contents[index]) * 0.01f;
             ++index;
 
-            data.Pitch = (float)StringUtil.ToFloat(contents[index]);
+            data.Pitch = StringUtil.ToFloat(contents[index]);
             ++index;
 
-			data.Delay = (float)StringUtil.ToFloat(contents[index]);
+			data.Delay = StringUtil.ToFloat(contents[index]);
 			++index;
 
             // A later row with the same kind replaces the earlier one in the dictionary, but both

@@ -13,7 +13,7 @@ public class UIGachaPopup : MonoBehaviour
 	{
 		// The confirm and cancel pair shows only at 500 coins or more; otherwise only the plain
 		// cancel shows.
-		bool enoughMoney = (int)DataManager.Instance.Coin >= 500;
+		bool enoughMoney = DataManager.Instance.Coin >= 500;
 		GachaConfirmButton.SetActive(enoughMoney);
 		GachaCancelButton.SetActive(enoughMoney);
 		CancelButton.SetActive(enoughMoney == false);

@@ -9,7 +9,7 @@ public class UILoadingLemon : MonoBehaviour
 		if (_instance == null)
 		{
 			// The prefab is created once and reused on later calls.
-			_instance = (UILoadingLemon)Instantiate(Resources.Load<UILoadingLemon>("LoadingLemon"));
+			_instance = Instantiate(Resources.Load<UILoadingLemon>("LoadingLemon"));
 		}
 
 		_instance.gameObject.SetActive(true);
