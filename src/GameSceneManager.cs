@@ -468,7 +468,7 @@ public class GameSceneManager : MonoBehaviour
     private void ResetTimer()
     {
         // Each correct break refunds 20 points, capped at the 100 maximum.
-        curValue = Mathf.Min(curValue + 20.0f, 100.0f);
+        curValue = Mathf.Min(curValue + GameParams.TimerRecoveryValue, 100.0f);
 
         StartCoroutine(Co_UpdateTimerImage());
     }

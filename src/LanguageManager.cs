@@ -25,9 +25,8 @@ public class LanguageManager
     LanguageManager()
     {
         int intData = PlayerPrefs.GetInt("Language", -1);
-        // A missing or out-of-range stored value falls back to the device language; 14 is taken as
-        // the number of Language values.
-        if (intData < 0 || intData >= 14)
+        // A missing or out-of-range stored value falls back to the device language.
+        if (intData < 0 || intData >= (int)Language.MAX)
         {
             mCurrentLanguage = GetSystemLanguage();
         }

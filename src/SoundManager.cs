@@ -181,12 +181,12 @@ public class SoundManager : MonoBehaviour
 
         if (IsBGM(kind))
         {
-            float time = 0.5f;
+            float time = mBgmFadeTime;
             while (time > 0)
             {
                 // Fades out from full volume to zero over 0.5 seconds before the source goes back
                 // to the pool.
-                source.volume = Mathf.Lerp(0, 1, time / 0.5f) * originalVolume;
+                source.volume = Mathf.Lerp(0, 1, time / mBgmFadeTime) * originalVolume;
                 yield return null;
                 time -= Time.unscaledDeltaTime;
             }

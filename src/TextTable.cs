@@ -33,9 +33,8 @@ public class TextTable
 
 	private TextTable ()
 	{
-		// The count of 14 must match the language columns in the CSV and the language enum's
-		// range.
-		for (int i = 0; i < 14; i++)
+		// One dictionary per Language value, matching the language columns in the CSV.
+		for (int i = 0; i < (int)Language.MAX; i++)
 		{
 			mTextTableDic.Add(new Dictionary<int, string>());
 		}
@@ -59,9 +58,9 @@ public class TextTable
             int id = StringUtil.ToInt(contents[index]);
 			++index;
 
-			// Every row must have 14 text columns after the id, or this throws. Text containing
-			// commas splits into extra columns.
-			for (int j = 0; j < 14; j++)
+			// Every row must have a text column per language after the id, or this throws. Text
+			// containing commas splits into extra columns.
+			for (int j = 0; j < (int)Language.MAX; j++)
 			{
 				mTextTableDic[j][id] = contents[index];
 				++index;
