@@ -15,8 +15,7 @@ public static class GAHelper
         DataManager dataManager = DataManager.Instance;
 
         string eventName = "GamePlay";
-        Dictionary<string, object> param;
-        param = new Dictionary<string, object>();
+        Dictionary<string, object> param = new Dictionary<string, object>();
         param.Add("Score", score);
         param.Add("Coin", coin);
         Analytics.CustomEvent(eventName, param);

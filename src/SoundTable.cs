@@ -45,10 +45,8 @@ public class SoundTable
 
 	private void LoadTable()
 	{
-		string[] lines = null;
-
 		TextAsset text_asset = Resources.Load<TextAsset>("Table/sound");
-		lines = text_asset.text.Split('\n');
+		string[] lines = text_asset.text.Split('\n');
 
         for (int i = 1; i < lines.Length; ++i)
         {
