@@ -4,7 +4,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// The rules that the jobs rest on: the tables and the progress kept by DataManager.
+// The rules that play rests on: the tables and the progress kept by DataManager.
 public class RulesTests
 {
     [Fact]
