@@ -86,11 +86,11 @@ public static class Host
             var text = t.GetComponent<TextMeshProUGUI>();
             if (text != null) sb.Append(": ").Append(text.text);
             if (t.GetComponent<Brick>() != null)
-                sb.Append(" (").Append(F(t.localPosition.x)).Append(", ").Append(F(t.localPosition.y)).Append(')');
+                sb.Append(" (").Append(Coordinate(t.localPosition.x)).Append(", ").Append(Coordinate(t.localPosition.y)).Append(')');
             sb.Append('\n');
         }
         return sb.ToString();
     }
 
-    static string F(float v) { return Math.Round(v, 2).ToString(CultureInfo.InvariantCulture); }
+    static string Coordinate(float v) { return Math.Round(v, 2).ToString(CultureInfo.InvariantCulture); }
 }
