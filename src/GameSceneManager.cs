@@ -511,7 +511,7 @@ public class GameSceneManager : MonoBehaviour
             // Rows below this one are mBrickList.Count/2, so this row is reached at score Score +
             // rows + 1. When that equals the best score, the alarm marks it. For example, score 3
             // with 6 rows below marks the row for 10.
-            if (idx == 0 && bestScore > 0 && (Score + mBrickList.Count / 2 + 1) == DataManager.Instance.BestScore)
+            if (idx == 0 && bestScore > 0 && (Score + mBrickList.Count / 2 + 1) == bestScore)
             {
                 SetBestScoreAlarm(newBrick);
             }
